@@ -1,0 +1,11 @@
+// Stand-in for Harmony.UnpatchSelf, which the plugin calls and Lib.Harmony lacks.
+namespace HarmonyLib
+{
+	public static class HarmonyExtensions
+	{
+		public static void UnpatchSelf(this Harmony harmony)
+		{
+			harmony.UnpatchAll(harmony.Id);
+		}
+	}
+}
