@@ -62,7 +62,7 @@ namespace VeldaVex
 		}
 		private static bool IsObjectDBValid()
 		{
-			return ObjectDB.instance != (null) && ObjectDB.instance.m_items.Count != 0 && ObjectDB.instance.m_recipes.Count != 0 && (ObjectDB.instance.GetItemPrefab("Amber") != (null));
+			return ObjectDB.instance != null && ObjectDB.instance.m_items.Count != 0 && ObjectDB.instance.m_recipes.Count != 0 && (ObjectDB.instance.GetItemPrefab("Amber") != null);
 			// checking if Amber exists is to make sure the DB is actually ready, because count can be non-zero before the game is fully loaded
 		}
  
@@ -142,7 +142,7 @@ namespace VeldaVex
 			// assets implictly populate m_namedPrefabs in ZNetScene.Awake() before Prefixes, so here we add them to its list
 			public static void Prefix(ZNetScene __instance)
 			{
-				if (__instance == (null))
+				if (__instance == null)
 				{
 					return;
 				}
@@ -166,8 +166,8 @@ namespace VeldaVex
 			public static void Postfix()
 			{
 				foreach (GameObject a in attacks)
-				{ GameObject g = a;
-						AddNewPrefab(g);
+				{
+					AddNewPrefab(a);
 				}
 			}
 		}
@@ -181,8 +181,8 @@ namespace VeldaVex
 
 			{
 				foreach (GameObject a in attacks)
-				{ GameObject g = a;
-						AddNewPrefab(g);
+				{
+					AddNewPrefab(a);
 				}
 			}
 		}
