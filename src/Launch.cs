@@ -137,7 +137,7 @@ namespace VeldaVex
 
 		// adds assetbundle prefab to the game scene
 		[HarmonyPatch(typeof(ZNetScene), "Awake")]
-		public static class ZNetScene_Awake_Path
+		public static class ZNetScene_Awake_Patch
 		{
 			// assets implictly populate m_namedPrefabs in ZNetScene.Awake() before Prefixes, so here we add them to its list
 			public static void Prefix(ZNetScene __instance)
@@ -161,7 +161,7 @@ namespace VeldaVex
 
 		// runs after ObjectDB.CopyOtherDB (vanilla one)
 		[HarmonyPatch(typeof(ObjectDB), nameof(ObjectDB.CopyOtherDB))]
-		public static class Object_CopyOtherDB_Path
+		public static class ObjectDB_CopyOtherDB_Patch
 		{
 			public static void Postfix()
 			{
@@ -174,7 +174,7 @@ namespace VeldaVex
 
 		// runs after ObjectDb.Awake
 		[HarmonyPatch(typeof(ObjectDB), "Awake")]
-		public static class Object_Awake_Path
+		public static class ObjectDB_Awake_Patch
 
 		{
 			public static void Postfix()

@@ -79,7 +79,7 @@ public class LaunchTests
 		MethodInfo awake = AccessTools.Method(typeof(ObjectDB), "Awake");
 		Harmony other = new Harmony("other");
 		// A postfix of its own: Unpatch takes a patch method off for every owner.
-		other.Patch(awake, postfix: new HarmonyMethod(typeof(Launch.Object_CopyOtherDB_Path), "Postfix"));
+		other.Patch(awake, postfix: new HarmonyMethod(typeof(Launch.ObjectDB_CopyOtherDB_Patch), "Postfix"));
 		Object.Destroy(plugin);
 		string[] owners = Harmony.GetPatchInfo(awake).Owners.ToArray();
 		bool patched = Harmony.HasAnyPatches("quaralin.VeldaVex");
