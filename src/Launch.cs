@@ -73,17 +73,17 @@ namespace VeldaVex
 		}
 		private static void LoadPrefabs(AssetBundle assetBundle)
 		{
-			foreach (string text in prefabNames)
+			foreach (string prefabName in prefabNames)
 			{
 				// LoadAsset returns null for a wrong path or name, and SetActive below would then
 				// throw and abort loading the remaining prefabs.
-				GameObject gameObject = assetBundle.LoadAsset<GameObject>("Assets/CustomItems/ZMonsters/" + text + ".prefab");
+				GameObject gameObject = assetBundle.LoadAsset<GameObject>("Assets/CustomItems/ZMonsters/" + prefabName + ".prefab");
 				gameObject.SetActive(true);
 				prefabs.Add(gameObject);
 			}
-			foreach (string atext in attackNames)
+			foreach (string attackName in attackNames)
 			{
-				GameObject gameObject = assetBundle.LoadAsset<GameObject>("Assets/CustomItems/ZMonsters/" + atext + ".prefab");
+				GameObject gameObject = assetBundle.LoadAsset<GameObject>("Assets/CustomItems/ZMonsters/" + attackName + ".prefab");
 				gameObject.SetActive(true);
 				attacks.Add(gameObject);
 			}
@@ -148,13 +148,13 @@ namespace VeldaVex
 				}
 				// Attacks are registered with the scene as well as the item database, so they are
 				// network-spawnable too.
-				foreach (GameObject i in prefabs)
+				foreach (GameObject prefab in prefabs)
 				{
-					__instance.m_prefabs.Add(i);
+					__instance.m_prefabs.Add(prefab);
 				}
-				foreach (GameObject g in attacks)
+				foreach (GameObject attack in attacks)
 				{
-					__instance.m_prefabs.Add(g);
+					__instance.m_prefabs.Add(attack);
 				}
 			}
 		}
